@@ -8,6 +8,8 @@ using MelonLoader;
 using SwarmKit.RunStats.Models;
 using SwarmKit.RunStats.Services;
 
+[assembly: MelonInfo(typeof(SwarmKit.RunStats.RunStatsMod), "RunStats", SwarmKit.BuildStamp.Version, "SwarmKit")]
+
 namespace SwarmKit.RunStats;
 
 /// <summary>

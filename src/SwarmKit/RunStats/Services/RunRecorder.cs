@@ -14,6 +14,7 @@ using SwarmKit.Services;
 using Il2CppContent.Scripts.Data_Management.Perks.Techniques;
 using Il2CppContent.Scripts.Data_Management.StatusConditions;
 using Il2CppContent.Scripts.Instances.Entities.Allies.Players;
+using Il2CppContent.Scripts.StatusConditions;
 using Il2CppContent.Scripts.Zenject.Services.RunStats;
 using Il2CppContent.Scripts.Zenject.Systems.Perks.Systems;
 
@@ -68,6 +69,14 @@ internal sealed class RunRecorder
             : descriptor?.TryCast<Il2CppContent.Scripts.Data_Management.Perks.Gears.GearSo>() != null ? "Gear" : "";
         _sourceKinds[source.Pointer] = kind;
         return kind;
+    }
+
+    /// Books the damage a status condition has just dealt on the perk that applied it.
+    public void OnStatusDamage(StatusCondition condition)
+    {
+        if (condition.sourcePerk is not { } source) return;
+        var key = ((int)condition.statusType, SourceKind(source), source.ID);
+        _status[key] = _status.GetValueOrDefault(key) + condition.lastDamage;
     }
 
     /// <summary>
