@@ -9,6 +9,7 @@ using Il2CppContent.Scripts.Zenject.Services.RunStats;
 using Il2CppContent.UI.Menus.EndOfTheRun.Scripts;
 using MelonLoader;
 using SwarmKit.RunStats;
+using SwarmKit.RunStats.Services;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -115,7 +116,9 @@ public sealed class JobTests : HostTest
         Assert.Equal(new[] { "Sparkit — Crystal Caverns", "00:10 · 35 enemies defeated · 1,300 damage (130/s) · 60 m walked" },
             screen.Skip(1).Take(2));
         Assert.Equal(new[] { "Spark Bolt lv. 2", "800  (62 %)", "Iron Shield (gear)", "200  (15 %)" }, screen.SkipWhile(t => t != "00:10").Skip(1).Take(4));
-        Assert.Single(Resources.FindObjectsOfTypeAll<RawImage>(), i => i.texture != null);
+        // Spark Surge learned at 6.5 s and Spark Bolt levelled at 10 s each mark two columns.
+        var chart = Assert.Single(Resources.FindObjectsOfTypeAll<RawImage>(), i => i.texture != null).texture.GetPixels32();
+        Assert.Equal(4, chart.Skip(239 * 820).Count(c => c.Equals(Chart.TechMark)));
         Host.Click("X");
         Host.Frame(0f);
         Assert.Equal(new[] { "Detailed statistics" }, Host.Screen());
