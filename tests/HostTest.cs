@@ -31,6 +31,12 @@ public abstract class HostTest : IDisposable
         (RunRecorder)typeof(RunStatsMod).GetField("_run", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(Host.Mod);
 
     /// <summary>
+    /// The folder of the one export made so far, under Documents.
+    /// </summary>
+    protected string ExportFolder() =>
+        Path.GetDirectoryName(Directory.GetFiles(Documents, "RunData.json", SearchOption.AllDirectories).Single());
+
+    /// <summary>
     /// A run played for some seconds up to its end screen, with the statistics window opened.
     /// </summary>
     protected List<string> OpenWindow(float seconds = 10f, string toggle = "Detailed statistics")

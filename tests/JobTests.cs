@@ -69,7 +69,7 @@ public sealed class JobTests : HostTest
         var status = Run.Last!.Perks.Single(p => p.Kind == "Status");
         Assert.Equal(("Burn · Spark Bolt", 40f, 1, "Tech"), (status.Name, status.Dealt, status.Source, status.SourceKind));
         Assert.Equal(Host.Bolt.DealtDamage - 40f, Run.Last.Perks.Single(p => p.Kind == "Tech" && p.Id == 1).Dealt);
-        var folder = Directory.GetDirectories(Path.Combine(Documents, "TemtemSwarm Modding", "RunStats")).Single();
+        var folder = ExportFolder();
         using var data = JsonDocument.Parse(File.ReadAllText(Path.Combine(folder, "data_0005.json")));
         Assert.Equal(Host.Bolt.DealtDamage, data.RootElement.GetProperty("EquippedTech")[0].GetProperty("DealtDamage").GetSingle());
     }
@@ -93,7 +93,7 @@ public sealed class JobTests : HostTest
         Host.Menu.PreShow();
         Host.Menu.PostHide();
         Host.Menu.PreShow();
-        var folder = Directory.GetDirectories(Path.Combine(Documents, "TemtemSwarm Modding", "RunStats")).Single();
+        var folder = ExportFolder();
         Assert.Equal(new[] { "RunData.json", "data_0000.json", "data_0001.json", "data_0002.json", "data_0003.json" },
             Directory.GetFiles(folder).Select(Path.GetFileName).Order(StringComparer.Ordinal));
         Assert.Single(Log.ToString().Split('\n'), l => l == "[RunStats] Relevés exportés : " + folder);

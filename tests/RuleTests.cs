@@ -80,7 +80,7 @@ public sealed class RuleTests : HostTest
     }
 
     [Fact]
-    public void Export_FollowsTheSetting_IsNotRetriedAfterAFailure_AndComesAgainWithANewRun()
+    public void Export_FollowsTheSetting_ComesAgainWithANewRun_AndIsNotRetriedAfterAFailure()
     {
         var setting = (MelonPreferences_Entry<bool>)MelonPreferences.CreateCategory("SwarmKit_RunStats").Entries.Single();
         setting.Value = false;
@@ -91,19 +91,19 @@ public sealed class RuleTests : HostTest
             Host.Menu.PreShow();
         }
         finally { setting.Value = true; }
-        File.WriteAllText(Path.Combine(Documents, "TemtemSwarm Modding"), "");
+        Assert.DoesNotContain("Relevés exportés", Log.ToString());
+        Host.StartRun();
+        Host.Play(3f);
+        Host.Menu.PreShow();
+        // A file where the modding folder goes makes the next export fail.
+        var modding = Path.Combine(Documents, Path.GetRelativePath(Documents, ExportFolder()).Split(Path.DirectorySeparatorChar)[0]);
+        Directory.Delete(modding, true);
+        File.WriteAllText(modding, "");
         Host.StartRun();
         Host.Play(3f);
         Host.Menu.PreShow();
         Host.Menu.PreShow();
-        var log = Log.ToString();
-        Assert.DoesNotContain("Relevés exportés", log);
-        Assert.Single(log.Split('\n'), l => l.StartsWith("[RunStats] [Warning] Export des relevés impossible : "));
-        File.Delete(Path.Combine(Documents, "TemtemSwarm Modding"));
-        Host.StartRun();
-        Host.Play(3f);
-        Host.Menu.PreShow();
-        Assert.Contains("Relevés exportés", Log.ToString());
+        Assert.Single(Log.ToString().Split('\n'), l => l.StartsWith("[RunStats] [Warning] Export des relevés impossible : "));
     }
 
     [Fact]
