@@ -1,5 +1,5 @@
 /*
- * The mods' controls: labelled buttons, a close button that Escape works too, a selector that
+ * The mods' controls: labelled buttons, a close button that Escape also closes, a selector that
  * steps through values, a scrolling list of rows, and the clearing of that list.
  */
 using Il2CppTMPro;
