@@ -131,13 +131,12 @@ namespace Il2CppContent.UI.Menus.EndOfTheRun.Scripts
 {
     public sealed class EndOfTheRunMenu : Il2CppObjectBase
     {
-        public bool shown;
+        // The menu's own showing and hiding are the game's drawing, which is not rebuilt here.
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void PreShow() { }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void PreShow() => shown = true;
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public void PostHide() => shown = false;
+        public void PostHide() { }
     }
 }
 
