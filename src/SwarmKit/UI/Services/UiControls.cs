@@ -16,10 +16,9 @@ internal static class UiControls
 
     public static GameObject Button(Transform parent, string label, Action onClick, float height = 32f)
     {
-        var button = UiBuilder.CreateChild(parent, label);
+        var button = Row(parent, label, height);
         UiBuilder.AddBackground(button, new Color(1f, 1f, 1f, 0.12f));
         button.AddComponent<UnityEngine.UI.Button>().onClick.AddListener(new UnityAction(onClick));
-        button.AddComponent<LayoutElement>().preferredHeight = height;
         Place(UiBuilder.AddLabel(button.transform, "Label", label, GameStyle.Text,
             textAlignment: TextAlignmentOptions.Center).rectTransform, 0f, 1f, 0f, 0f);
         return button;
