@@ -91,7 +91,7 @@ internal sealed class StatsWindow
     /// suffix shows one decimal and no share. The ratio metrics give 0 when ActiveTime or Uses is
     /// 0, and Fill then drops those rows.
     /// </summary>
-    private static readonly (string, string, Func<PerkStat, float>, string)[] Metrics =
+    private static readonly (string French, string English, Func<PerkStat, float> Value, string Unit)[] Metrics =
     {
         ("Dégâts infligés", "Damage dealt", p => p.Dealt, ""),
         ("Dégâts par seconde", "Damage per second", p => p.ActiveTime > 0 ? p.Dealt / p.ActiveTime : 0f, "/s"),
@@ -247,7 +247,7 @@ internal sealed class StatsWindow
 
     private static string MetricLabel(int metric) =>
         metric < Metrics.Length
-            ? T(Metrics[metric].Item1, Metrics[metric].Item2)
+            ? T(Metrics[metric].French, Metrics[metric].English)
             : T("Ennemis vaincus", "Enemies defeated");
 
     /// <summary>
@@ -319,7 +319,7 @@ internal sealed class StatsWindow
                         $"{T("dégâts", "damage")} ({dps.ToString("N0", _numbers)}/s) · " +
                         $"{last.Walked.ToString("N0", _numbers)} {T("m parcourus", "m walked")}";
 
-        var hint = _metric < Metrics.Length ? Metrics[_metric].Item4 : "";
+        var unit = _metric < Metrics.Length ? Metrics[_metric].Unit : "";
         var rows = _metric < Metrics.Length ? PerkRows(_list, last) : KillRows(_list, last);
         // Rows with zero or negative values are dropped and the rest sorted highest first.
         rows = rows.Where(r => r.Value > 0).OrderByDescending(r => r.Value).ToList();
@@ -334,15 +334,15 @@ internal sealed class StatsWindow
         var max = rows[0].Value;
         // Shares are shown only for additive metrics; for rates and per-use values, total 0 turns
         // the percentage off in AddRow.
-        var total = hint == "" ? rows.Sum(r => r.Value) : 0f;
-        foreach (var (name, value, color) in rows) AddRow(_list, name, value, max, total, hint, color);
+        var total = unit == "" ? rows.Sum(r => r.Value) : 0f;
+        foreach (var (name, value, color) in rows) AddRow(_list, name, value, max, total, unit, color);
     }
 
     private List<(string Name, float Value, Color Color)> PerkRows(Transform list, Snapshot last)
     {
         // The series are the 8 highest-damage groups in the last snapshot; they also set the row
         // colors whatever the metric.
-        var value = Metrics[_metric].Item3;
+        var value = Metrics[_metric].Value;
         var series = Dealt(last).Where(g => g.Value > 0).OrderByDescending(g => g.Value)
             .Take(8).Select(g => g.Key).ToList();
         // Damage dealt gets a cumulative stacked chart built from every snapshot; damage per
