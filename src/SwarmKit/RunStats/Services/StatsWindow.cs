@@ -344,7 +344,7 @@ internal sealed class StatsWindow
         // colors whatever the metric.
         var value = Metrics[_metric].Value;
         var series = Dealt(last).Where(g => g.Value > 0).OrderByDescending(g => g.Value)
-            .Take(8).Select(g => g.Key).ToList();
+            .Take(Chart.Shown).Select(g => g.Key).ToList();
         // Damage dealt gets a cumulative stacked chart built from every snapshot; damage per
         // second gets a windowed rate chart; other metrics get no chart.
         if (series.Count > 0 && _metric == 0)
@@ -360,7 +360,7 @@ internal sealed class StatsWindow
     {
         // The 8 enemies with the most kills become the chart series and set the colors.
         var series = last.Kills.Where(k => k.Value > 0)
-            .OrderByDescending(k => k.Value).Take(8).Select(k => k.Key).ToList();
+            .OrderByDescending(k => k.Value).Take(Chart.Shown).Select(k => k.Key).ToList();
         if (series.Count > 0)
             AddChart(list, _run.Snapshots.Select(s => Chart.Split(
                 s.Kills.ToDictionary(k => k.Key, k => (float)k.Value), series)).ToArray());
