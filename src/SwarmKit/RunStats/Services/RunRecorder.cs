@@ -90,10 +90,10 @@ internal sealed class RunRecorder
     {
         if (Last is not { } last) return "Contrôle des dégâts : aucun relevé.";
         // Glitch rows match none of these kinds, so their damage counts only in the displayed sum.
-        float td(string kind) => last.Perks.Where(p => p.Kind == kind).Sum(p => p.Dealt);
-        return $"Contrôle des dégâts : techniques {td("Tech"):N0}, " +
-            $"équipements et compétences {td("Gear") + td("Skill"):N0}, " +
-            $"ruée {td("Dash"):N0}, états {td("Status"):N0} ; " +
+        float dealt(string kind) => last.Perks.Where(p => p.Kind == kind).Sum(p => p.Dealt);
+        return $"Contrôle des dégâts : techniques {dealt("Tech"):N0}, " +
+            $"équipements et compétences {dealt("Gear") + dealt("Skill"):N0}, " +
+            $"ruée {dealt("Dash"):N0}, états {dealt("Status"):N0} ; " +
             $"somme affichée {last.Perks.Sum(p => p.Dealt):N0}, total du jeu {last.GameTotal:N0}.";
     }
 

@@ -226,9 +226,9 @@ internal sealed class StatsWindow
         _tickClose = tick;
         TopRight(close.GetComponent<RectTransform>(), new Vector2(40, 32), new Vector2(-14, -14));
 
-        var wheel = UiBuilder.CreateChild(panel.transform, "Metric");
-        TopBand(wheel.GetComponent<RectTransform>(), 100, 34, 220);
-        _refreshSelector = UiControls.Selector(wheel.transform, () => MetricLabel(_metric),
+        var selector = UiBuilder.CreateChild(panel.transform, "Metric");
+        TopBand(selector.GetComponent<RectTransform>(), 100, 34, 220);
+        _refreshSelector = UiControls.Selector(selector.transform, () => MetricLabel(_metric),
             () => Step(-1), () => Step(1));
 
         var scroll = UiBuilder.CreateChild(panel.transform, "List");
@@ -262,8 +262,8 @@ internal sealed class StatsWindow
             System.Globalization.CultureInfo.InvariantCulture.NumberFormat.Clone();
         // The first word of the language name picks the separators: French gives 12 345,6, German
         // gives 12.345,6 and any other language gives 12,345.6.
-        var culture = Localization.CurrentLanguage.Split(' ')[0];
-        var (group, decimals) = culture switch
+        var language = Localization.CurrentLanguage.Split(' ')[0];
+        var (group, decimals) = language switch
         {
             "French" or "Polish" or "Russian" => (" ", ","),
             "German" or "Spanish" or "Italian" or "Portuguese" => (".", ","),
@@ -394,14 +394,14 @@ internal sealed class StatsWindow
             _synergyBase = synergyBase;
         }
         // IDs without a synergy entry stand for themselves.
-        return _synergyBase.TryGetValue(id, out var bin) ? bin : id;
+        return _synergyBase.TryGetValue(id, out var baseId) ? baseId : id;
     }
 
     /// <summary>Regroupe les perks par origine joueuse (technique, équipement) ou par perk
     /// individuel.</summary>
     private string Group(PerkStat p) => p is { Kind: "Tech" } tech ? $"Tech:{BaseTech(tech.Id)}"
-        : p is { Kind: "Status", SourceKind: "Tech" } status ? $"Tech:{BaseTech(status.Source)}"
-        : p is { Kind: "Status", SourceKind: "Gear" } bonus ? $"Gear:{bonus.Source}" : $"{p.Kind}:{p.Id}";
+        : p is { Kind: "Status", SourceKind: "Tech" } techStatus ? $"Tech:{BaseTech(techStatus.Source)}"
+        : p is { Kind: "Status", SourceKind: "Gear" } gearStatus ? $"Gear:{gearStatus.Source}" : $"{p.Kind}:{p.Id}";
 
     /// <summary>
     /// Adds up the damage per group within one snapshot, leaving out glitches, to feed the charts
@@ -522,13 +522,13 @@ internal sealed class StatsWindow
         if (id < 1000 || !names.TryGetValue(id / 1000, out var baseName)) return $"#{id}";
         // Élément connu côté variant, pas côté tem de base : on le reconnaît à sa terminaison.
         var baseEnum = ((TemEnumHandler.TemEnum)(id / 1000)).ToString();
-        var descriptor = ((TemEnumHandler.TemEnum)id).ToString();
+        var variantEnum = ((TemEnumHandler.TemEnum)id).ToString();
         // If the variant's enum name starts with the base name and the rest parses as an element
         // type, the localized element name (three-digit key) is appended; otherwise the base name
         // alone is shown.
-        return descriptor.StartsWith(baseEnum, StringComparison.Ordinal)
+        return variantEnum.StartsWith(baseEnum, StringComparison.Ordinal)
                && Enum.TryParse<Il2CppContent.Scripts.Data_Management.Elements.ElementSo.ElementType>(
-                   descriptor[baseEnum.Length..], out var element)
+                   variantEnum[baseEnum.Length..], out var element)
             ? $"{baseName} ({Localization.Get($"Types/TYPE_{(int)element:000}", element.ToString())})"
             : baseName;
     }
