@@ -16,7 +16,7 @@ internal static class PreferenceTexts
     {
         try
         {
-            var sources = Il2CppI2.Loc.LocalizationManager.Sources;
+            var sources = LocalizationManager.Sources;
             if (sources == null || sources.Count == 0) { return; }
 
             var src = sources[0];

@@ -158,7 +158,7 @@ internal sealed class RunRecorder
             perks.Add(Stat("Glitch", gl, gl.Name));
         // Dash: the game's own dash counters.
         if (Game.Resolve<RunStatsService>() is { } rs)
-            perks.Add(new PerkStat("Dash", 0, "Dash", 0, rs._dashedAmount, rs._dashedDamageDealt, 0, 0, 0, player.timeAlive, false, -1));
+            perks.Add(new PerkStat("Dash", 0, "Dash", 0, rs._dashedAmount, rs._dashedDamageDealt, 0, 0, 0, player.timeAlive));
         // Status damage: one row per status and the perk that applied it.
         foreach (var ((source, kind, id), dealt) in _status)
         {
@@ -188,7 +188,7 @@ internal sealed class RunRecorder
 
     private static PerkStat Stat(string kind, PerkModel m, string name) =>
         new(kind, m.ID, name, m.Level, m.Uses, m.DealtDamage, m.BlockedDamage,
-            m.AvoidedDamage, m.HealedAmount, m.GlobalTime, false, -1);
+            m.AvoidedDamage, m.HealedAmount, m.GlobalTime);
 
     /// Export the run: every snapshot of the session, in the modding folder.
     public string? Export()

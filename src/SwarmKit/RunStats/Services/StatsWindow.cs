@@ -217,7 +217,7 @@ internal sealed class StatsWindow
     {
         _title = UiBuilder.AddLabel(panel.transform, "Title", "", GameStyle.Accent, GameStyle.FontSize + 6,
             Il2CppTMPro.TextAlignmentOptions.Center);
-        _title!.fontStyle = Il2CppTMPro.FontStyles.Bold;
+        _title.fontStyle = Il2CppTMPro.FontStyles.Bold;
         TopBand(_title.rectTransform, 18, 40, 60);
         _summary = UiBuilder.AddLabel(panel.transform, "Summary", "", GameStyle.Text, GameStyle.FontSize,
             Il2CppTMPro.TextAlignmentOptions.Center);
@@ -428,7 +428,7 @@ internal sealed class StatsWindow
             // When no older snapshot is within reach, the previous snapshot is used instead, or
             // index 0 for the first one.
             var before = start < i ? start : Math.Max(0, i - 1);
-            var dt = all[i].Time - all[start < i ? start : before].Time;
+            var dt = all[i].Time - all[before].Time;
             // Zero elapsed time, as at the first snapshot, gives an all-zero band of series.Count
             // + 1 values.
             if (dt <= 0) bands[i] = new float[series.Count + 1];
